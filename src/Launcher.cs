@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
@@ -36,7 +38,7 @@ internal class Launcher
             return;
         }
 
-        var missing = new System.Collections.Generic.List<string>();
+        var missing = new List<string>();
         // COMDLG32.OCX is listed again here because registration above is skipped silently when it
         // is absent, so this is where the user hears of it.
         foreach (string file in new[] { "COMDLG32.OCX", "advdrv.dll", "Uran.dll" })
@@ -47,7 +49,7 @@ internal class Launcher
 
         if (missing.Count > 0)
         {
-            var msg = new System.Text.StringBuilder();
+            var msg = new StringBuilder();
             msg.AppendLine("以下必需文件不在游戏目录中：");
             msg.AppendLine();
             foreach (string f in missing)
